@@ -52,6 +52,8 @@ public class ClothMiniGame : MonoBehaviour
                 if (!isMoving)
                 {
                     isMoving = true;
+                    // A timer still waiting from an earlier drag is stopped, so no second counts twice.
+                    StopAllCoroutines();
                     StartCoroutine(CleaningTimer());
                 }
             }
