@@ -754,13 +754,11 @@ void ShowFirstChoice()
     }
 
     /// <summary>
-    /// Only the two Kirill buttons are hidden here. showingChoice stays true, so Space does not
-    /// advance this line.
+    /// HideAllButtons also clears showingChoice, so Space pages this ending.
     /// </summary>
     void ChooseHelpKirill()
     {
-        helpKirillButton.gameObject.SetActive(false);
-        revengeButton.gameObject.SetActive(false);
+        HideAllButtons();
 
         backgroundRenderer.sprite = background15;
 
@@ -778,8 +776,7 @@ void ShowFirstChoice()
     /// </summary>
     void ChooseRevenge()
     {
-        helpKirillButton.gameObject.SetActive(false);
-        revengeButton.gameObject.SetActive(false);
+        HideAllButtons();
 
         backgroundRenderer.sprite = background16;
 
